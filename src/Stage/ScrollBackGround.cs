@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TelleLio.SELRANEXSingleton;
-using TelleLio.SELRANEXUtility;
 using TelleLio.MainGameManager;
 
 namespace Stage

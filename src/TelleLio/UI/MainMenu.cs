@@ -3,7 +3,6 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine;
 using TelleLio.SELRANEXSingleton;
-using TelleLio.SELRANEXUtility;
 using TelleLio.SoundManager;
 
 namespace TelleLio.UI
