@@ -181,8 +181,8 @@ namespace Stage
 
             _deepestPos--;
 
-            // 指定位置で生成処理: the next row below the last one, which OnEnable left at
-            // y = -(viewableHeight - 1).
+            // 指定位置で生成処理
+            // The next row below the last one; OnEnable's rows end at y = -(viewableHeight - 1).
             Generate(new Vector3(0, _deepestPos - viewableHeight + 1, 0));
         }
 
