@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -39,18 +40,7 @@ namespace UnityEngine
         /// <summary>Done at the end of the frame.</summary>
         public static void Destroy(Object obj) => Engine.s_Doomed.Add(obj);
 
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (var go in Engine.s_Scene)
-            {
-                if (!go.activeInHierarchy) continue;
-                foreach (var component in go.m_Components)
-                {
-                    if (type.IsInstanceOfType(component)) return component;
-                }
-            }
-            return null;
-        }
+        public static Object FindObjectOfType(Type type) => Engine.Active<Component>().FirstOrDefault(type.IsInstanceOfType);
     }
 
     public sealed class GameObject : Object

@@ -72,17 +72,13 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
             hitInfo = new RaycastHit { distance = maxDistance };
-            foreach (var go in Engine.s_Scene)
+            foreach (var box in Engine.Active<Collider>())
             {
-                if (!go.activeInHierarchy) continue;
-                foreach (var collider in go.m_Components)
+                if (box.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore) continue;
+                var distance = box.Enter(origin, direction, maxDistance);
+                if (distance >= 0 && (hitInfo.collider is null || distance < hitInfo.distance))
                 {
-                    if (!(collider is Collider box) || (box.isTrigger && queryTriggerInteraction == QueryTriggerInteraction.Ignore)) continue;
-                    var distance = box.Enter(origin, direction, maxDistance);
-                    if (distance >= 0 && (hitInfo.collider is null || distance < hitInfo.distance))
-                    {
-                        hitInfo = new RaycastHit { collider = box, distance = distance };
-                    }
+                    hitInfo = new RaycastHit { collider = box, distance = distance };
                 }
             }
             return !(hitInfo.collider is null);
