@@ -91,6 +91,9 @@ public class SystemTests
         SoundManager.Instance.BGMPlay("");
         Assert.DoesNotContain("music", Program.Command("wait 1.1"));
 
+        // A change without fade during a fade plays at full volume.
+        SoundManager.Instance.BGMPlay("Stage_loop");
+        Assert.Contains("music Stage_loop 0.5", Program.Command("wait 0.5"));
         bool ran = false;
         SoundManager.Instance.BGMPlay("Ending_loop", false, () => ran = true);
         Assert.True(ran);
@@ -98,16 +101,16 @@ public class SystemTests
     }
 
     [Fact]
-    public void ShakeMovesCameraPosAndEndsAtItsParent()
+    public void ShakeMovesCameraPosAndEndsWhereItStarted()
     {
         PlayTests.StartMain();
         Transform cameraPos = GameObject.Find("CameraPos").transform;
+        cameraPos.localPosition = new Vector3(1, 2, 0);
         MainGameManager.Instance.Shake(null, 0.5f, 0.12f);
         Program.Command("wait 0.1");
-        Assert.NotEqual(0, Math.Abs(cameraPos.localPosition.x) + Math.Abs(cameraPos.localPosition.y));
+        Assert.NotEqual(new Vector3(1, 2, 0), cameraPos.localPosition);
         Program.Command("wait 0.5");
-        Assert.Equal(PlayTests.Player().position.y, cameraPos.position.y);
-        Assert.Equal(0, cameraPos.localPosition.x);
+        Assert.Equal(new Vector3(1, 2, 0), cameraPos.localPosition);
     }
 
     [Fact]
@@ -124,6 +127,12 @@ public class SystemTests
         PlayTests.Player().position = new Vector3(0, 5, 0);
         Engine.Frame(Program.FRAME_TIME);
         Assert.Equal(0, background.position.y);
+        // A player in place of a destroyed one is found and followed.
+        Object.Destroy(PlayTests.Player().gameObject);
+        new GameObject("Player").AddComponent<CharacterController>().transform.position = new Vector3(0, -40, 0);
+        Engine.Frame(Program.FRAME_TIME);
+        Engine.Frame(Program.FRAME_TIME);
+        Assert.True(background.position.y <= -40);
     }
 
     [Fact]

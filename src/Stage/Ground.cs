@@ -40,12 +40,12 @@ namespace Stage
         [SerializeField] private CharacterController m_Player = null;
         private CharacterController GetPlayer()
         {
-            if (m_Player is null)
+            if (m_Player == null)
             {
                 System.Type type = typeof(CharacterController);
                 m_Player = (CharacterController)FindObjectOfType(type);
 
-                if (!(m_Player is null))
+                if (m_Player != null)
                 {
                     return m_Player;
                 }

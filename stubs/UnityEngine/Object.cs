@@ -24,11 +24,11 @@ namespace UnityEngine
 
         /// <summary>
         /// Clones a GameObject with its children, components and their field values. A missing
-        /// original gives null.
+        /// original throws, as in the engine.
         /// </summary>
         public static GameObject Instantiate(GameObject original, Vector3 position, Quaternion rotation, Transform parent = null)
         {
-            if (!original) return null;
+            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             var clone = Engine.Clone(original, parent);
             clone.name = original.name + "(Clone)";
             clone.transform.position = position;

@@ -91,14 +91,14 @@ namespace TelleLio.MainGameManager
             {
                 float x = pos.x + UnityEngine.Random.Range(-1f , 1f) * magnitude;
                 float y = pos.y + UnityEngine.Random.Range(-1f , 1f) * magnitude;
-                // The loop stops if the object is destroyed during the shake.
-                if (!obj) break;
+                // The shake stops if the object is destroyed during it.
+                if (!obj) yield break;
                 obj.transform.localPosition = new Vector3(x , y , pos.z);
                 elapsed += Time.deltaTime;
                 yield return null;
             }
-            // The object's world position is snapped to its parent's origin, not back to pos.
-            obj.transform.position = obj.transform.parent.transform.position;
+            // The object goes back to its start position.
+            obj.transform.localPosition = pos;
         }
         
         public void DestroyCool(GameObject obj , float time)

@@ -40,12 +40,12 @@ namespace TelleLio.SceneManager
                 // The fade canvas is built once from Resources at "Fade/FadeCanvas" and reused by
                 // later calls.
                 GameObject loadobj = Resources.Load<GameObject>("Fade/FadeCanvas");
-                m_FadeObj = Instantiate(loadobj , Vector3.zero , Quaternion.identity);
-                if(m_FadeObj == null)
+                if(loadobj == null)
                 {
                     Debug.Log("SceneManager:Prefabがねえええよおおおおおおお！！！！");
                     return;
                 }
+                m_FadeObj = Instantiate(loadobj , Vector3.zero , Quaternion.identity);
             }
             var fadeimage = m_FadeObj?.transform?.Find("FadeImage")?.GetComponent<Image>() ?? null;
             // Only the RGB of fadecolor is used. Alpha is forced to 0 so every fade starts clear,
@@ -106,11 +106,13 @@ namespace TelleLio.SceneManager
         private IEnumerator ImageFadeOut(Image fadeimage , GameObject obj)
         {
             bool fadeoutflag = false;
-            fadeimage.color = new Color(fadeimage.color.r , fadeimage.color.g , fadeimage.color.b , 1.0f);
             if (fadeimage == null)
             {
                 fadeoutflag = true;
-                fadeimage.color = new Color(fadeimage.color.r , fadeimage.color.g , fadeimage.color.b , 0.0f);
+            }
+            else
+            {
+                fadeimage.color = new Color(fadeimage.color.r , fadeimage.color.g , fadeimage.color.b , 1.0f);
             }
             while (fadeoutflag == false)
             {

@@ -244,7 +244,9 @@ namespace TelleLio.SoundManager
 
             if (!fadefalg)
             {
-                // Without a fade, the clip switches at once and the action runs immediately.
+                // Without a fade, the clip switches at once at full volume and the action runs
+                // immediately.
+                m_MainAudioSource.volume = 1.0f;
                 m_MainAudioSource.clip = bgmclip;
                 m_MainAudioSource.Play();
 
