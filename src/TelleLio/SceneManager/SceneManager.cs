@@ -30,10 +30,10 @@ namespace TelleLio.SceneManager
         /// <summary>
         /// シーン遷移させる
         /// </summary>
-        /// <param name="secenename">遷移先のシーンの名前</param>
+        /// <param name="scenename">遷移先のシーンの名前</param>
         /// <param name="fadeflag">遷移するときフェードするかどうか</param>
         /// <param name="fadecolor">フェード画像の色</param>
-        public void ChangeScene(string secenename , bool fadeflag = true , Color fadecolor = new Color())
+        public void ChangeScene(string scenename , bool fadeflag = true , Color fadecolor = new Color())
         {
             if(m_FadeObj == null)
             {
@@ -47,7 +47,7 @@ namespace TelleLio.SceneManager
                 }
                 m_FadeObj = Instantiate(loadobj , Vector3.zero , Quaternion.identity);
             }
-            var fadeimage = m_FadeObj?.transform?.Find("FadeImage")?.GetComponent<Image>() ?? null;
+            var fadeimage = m_FadeObj?.transform?.Find("FadeImage")?.GetComponent<Image>();
             // Only the RGB of fadecolor is used. Alpha is forced to 0 so every fade starts clear,
             // and the default new Color() gives a black fade.
             fadeimage.color = new Color(fadecolor.r , fadecolor.g , fadecolor.b , 0);
@@ -60,11 +60,11 @@ namespace TelleLio.SceneManager
             }
             if (fadeflag == true)
             {
-                m_FadeEnumerator = ImageFade(fadeimage , secenename);
+                m_FadeEnumerator = ImageFade(fadeimage , scenename);
                 StartCoroutine(m_FadeEnumerator);
             }else
             {
-                UnityEngine.SceneManagement.SceneManager.LoadScene(secenename);
+                UnityEngine.SceneManagement.SceneManager.LoadScene(scenename);
             }
             return;
         }
