@@ -89,9 +89,9 @@ namespace TelleLio.SoundManager
         public void SEPlay(string sename, float vol = 1.0f)
         {
             // A name already played in the current window is dropped without a message.
-            foreach (string nowSENameList in m_SENameList)
+            foreach (string nowSEName in m_SENameList)
             {
-                if (nowSENameList == sename)
+                if (nowSEName == sename)
                 {
                     return;
                 }
@@ -127,12 +127,12 @@ namespace TelleLio.SoundManager
 
             // An inactive pooled object is free. Activating it here marks it as taken until
             // SEChecking disables it again.
-            foreach (GameObject nowSEList in m_SePlayList)
+            foreach (GameObject nowSEObj in m_SePlayList)
             {
-                if (!nowSEList.activeInHierarchy)
+                if (!nowSEObj.activeInHierarchy)
                 {
-                    nowSEList.SetActive(true);
-                    audiosourceobj = nowSEList;
+                    nowSEObj.SetActive(true);
+                    audiosourceobj = nowSEObj;
                     break;
                 }
             }
@@ -194,9 +194,9 @@ namespace TelleLio.SoundManager
         /// BGM再生
         /// </summary>
         /// <param name="bgmname">bgmの名前（空の場合は無音）</param>
-        /// <param name="fadefalg">フェードをかけるのか</param>
+        /// <param name="fadeflag">フェードをかけるのか</param>
         /// <param name="action">再生開始後に呼ぶ処理</param>
-        public void BGMPlay(string bgmname = "", bool fadefalg = true, System.Action action = null)
+        public void BGMPlay(string bgmname = "", bool fadeflag = true, System.Action action = null)
         {
             if (m_mainCameraPos == null)
             {
@@ -242,7 +242,7 @@ namespace TelleLio.SoundManager
                 m_BGMFadeEnumerator = null;
             }
 
-            if (!fadefalg)
+            if (!fadeflag)
             {
                 // Without a fade, the clip switches at once at full volume and the action runs
                 // immediately.
@@ -256,7 +256,7 @@ namespace TelleLio.SoundManager
                 }
 
             }
-            else if (fadefalg)
+            else if (fadeflag)
             {
                 m_BGMFadeEnumerator = BGMFadeCool(m_MainAudioSource, bgmclip, action);
                 StartCoroutine(m_BGMFadeEnumerator);
