@@ -114,7 +114,7 @@ public class ScoreDisplay : MonoBehaviour
     {
         // Always counts up from 0, not from the previous score. With addScore 500 and time 2,
         // about 250 is shown after 1 second.
-        float befor = 0;
+        float before = 0;
         float after = addScore;
         score = addScore;
         float elapsedTime = 0;
@@ -122,7 +122,7 @@ public class ScoreDisplay : MonoBehaviour
         while (elapsedTime < time)
         {
             float rate = elapsedTime / time;
-            text.text = "SCORE:" + (befor + (after - befor) * rate).ToString("f0");
+            text.text = "SCORE:" + (before + (after - before) * rate).ToString("f0");
             elapsedTime += Time.deltaTime;
 
             yield return new WaitForSeconds(0.01f);

@@ -15,7 +15,7 @@ namespace Stage
         /// </summary>
         [SerializeField] float imageHeight = 0;
 
-        private float biginePosition;
+        private float beginPosition;
 
         [SerializeField] private CharacterController m_Player = null;
         private CharacterController GetPlayer()
@@ -35,7 +35,7 @@ namespace Stage
 
         void Start()
         {
-            biginePosition = transform.position.y;
+            beginPosition = transform.position.y;
         }
 
         void Update()
@@ -46,7 +46,7 @@ namespace Stage
             if (Math.Abs(pos.y - GetPlayer().transform.position.y) >= (imageHeight/4 ))
             {
                 // Math.Min stops the background from rising above its starting height.
-                pos.y = Math.Min(GetPlayer().transform.position.y, biginePosition);
+                pos.y = Math.Min(GetPlayer().transform.position.y, beginPosition);
 
                 transform.position = pos;
             }
