@@ -8,7 +8,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The scripts that the jobs rest on, in the scenes that the start builds.
+/// The scripts that the game rests on, in the scenes that the start builds.
 /// </summary>
 public class SystemTests
 {
