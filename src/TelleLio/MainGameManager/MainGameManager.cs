@@ -91,11 +91,11 @@ namespace TelleLio.MainGameManager
             {
                 float x = pos.x + UnityEngine.Random.Range(-1f , 1f) * magnitude;
                 float y = pos.y + UnityEngine.Random.Range(-1f , 1f) * magnitude;
-                // The shake stops if the object is destroyed during it.
-                if (!obj) yield break;
                 obj.transform.localPosition = new Vector3(x , y , pos.z);
                 elapsed += Time.deltaTime;
                 yield return null;
+                // The shake stops if the object is destroyed during it, also in its last frame.
+                if (!obj) yield break;
             }
             // The object goes back to its start position.
             obj.transform.localPosition = pos;
